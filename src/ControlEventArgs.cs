@@ -42,6 +42,23 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		{
 			get {return this.errorContext;}
 		}
+
+		/// <summary>
+		/// The kinds of error that the control reports in ErrorConstant.
+		/// </summary>
+		public enum UCEventType
+		{
+			NoNodesToRemove,
+			FolderDoesNotExist,
+			SpecialCharsInCredentials,
+			RootAlreadyExists,
+			RootLimit,
+			ControlGeneratedError,
+			ExchangeNotAvailable,
+			DragDropNotAllowedAcrossServers,
+			FolderNotFound,
+			FolderAlreadyExists
+		}
     }
 
     /// <summary>
