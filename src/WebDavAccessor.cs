@@ -372,6 +372,8 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                 Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
                 StreamReader streamReader = new StreamReader(responseStream, enc);
                 responseData = streamReader.ReadToEnd();
+                // Closing the response frees its connection for the next request.
+                theHttpWebResponse.Close();
 
                 // A multistatus reply can report 412 inside a body with a success status. The
                 // check uses > 0, so a match at position 0 is missed.
@@ -384,7 +386,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
             catch (Exception e)
             {
                 // GetResponse throws on error statuses before it assigns the response, so in
-                // practice the else branch runs, and the code is taken from the exception message.
+                // practice the else branch runs, and the code is taken from the exception.
                 if (theHttpWebResponse != null)
                 {
                     CoreResponse = theHttpWebResponse.StatusCode.ToString();
@@ -393,15 +395,14 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                 else
                 {
                     CoreDescription = e.Message;
-                    // Only 404 and 409 are recognised. Any other failure keeps the
-                    // missing-credentials code "999" set at the start.
-                    if ((e.Message.IndexOf("(404) Not Found") > 0))
+                    // The status number of the failed response, such as "404" or "405"; a failure
+                    // with no response keeps the "999" set at the start. The response is closed to
+                    // free its connection.
+                    WebException webException = e as WebException;
+                    if (webException != null && webException.Response is HttpWebResponse)
                     {
-                        CoreResponse = WEBDAV_ERROR_NOT_FOUND;
-                    }
-                    if ((e.Message.IndexOf("(409) Conflict") > 0))
-                    {
-                        CoreResponse = WEBDAV_ERROR_CONFLICT;
+                        CoreResponse = ((int)((HttpWebResponse)webException.Response).StatusCode).ToString();
+                        webException.Response.Close();
                     }
                 }
 
@@ -414,7 +415,6 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 
 		/// <summary>
 		/// Throws if the server cannot be reached or it rejects the credentials within 15 seconds.
-		/// The response is never disposed.
 		/// </summary>
 		public void Connecttest(string uri)
 		{
@@ -437,7 +437,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                 theHttpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
                 theHttpWebRequest.Credentials = theCredentials; 
                 theHttpWebRequest.Timeout = 15000;
-                theHttpWebRequest.GetResponse();
+                theHttpWebRequest.GetResponse().Close();
 
             }
             catch (Exception e)
