@@ -729,6 +729,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				if ( IsRoot ( (ExchTreeNode) this.treeViewMain.SelectedNode ) )
 				{
 					// show root menu
+					this.menuRootNew.Text = this.Loc_contextMenuNew;
 					this.ContextMenu = this.rootMenu;
 					// this shows the context menu in the correct place
 					this.ContextMenu.Show(this.treeViewMain,new Point(this.clientMouseX,this.clientMouseY)) ;
@@ -736,6 +737,9 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				// if this is not the root node then show the default context menu
 				else
                 {
+					this.defaultMenuNew.Text = this.Loc_contextMenuNew;
+					this.defaultMenuRename.Text = this.Loc_contextMenuRename;
+					this.defaultMenuDelete.Text = this.Loc_contextMenuDelete;
 					this.ContextMenu = this.defaultMenu;
 					this.ContextMenu.Show(this.treeViewMain,new Point(this.clientMouseX,this.clientMouseY)) ;
                 }
@@ -982,6 +986,9 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				else
 				{
 					// show msg box and determine selection
+					this.dropDropMenuMove.Text = this.Loc_contextDragMenuMove;
+					this.dropDropMenuCopy.Text = this.Loc_contextDragMenuCopy;
+					this.dragDropMenuCancel.Text = this.Loc_contextDragMenuCancel;
 					this.ContextMenu = this.dragDropMenu;
 					this.ContextMenu.Show(this.treeViewMain,releasePoint) ;
 
