@@ -755,7 +755,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			try
 			{
 				// can't move the root nodes
-				if ( ((ExchTreeNode)this.treeViewMain.SelectedNode).Equals ( this.treeViewMain.TopNode ) )
+				if ( IsRoot ( (ExchTreeNode)this.treeViewMain.SelectedNode ) )
 					return;
 
 				// start drag drop

@@ -283,6 +283,18 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 			Assert.Null(this.RightClick(this.tree.Nodes[0].Nodes[1]));
 		}
 
+		[Fact]
+		public void TheFirstFolderShownInAScrolledTreeCanBeDraggedAndARootCannot()
+		{
+			for (int i = 1; i <= 25; i++)
+				Directory.CreateDirectory(Path.Combine(this.directory, "exchange/user/F" + i.ToString("00")));
+			TreeNode user = this.AddRoot("user/", "User");
+			this.tree.TopNode = user.Nodes[4];
+
+			Assert.True(this.DragStarts(user.Nodes[4]));
+			Assert.False(this.DragStarts(user));
+		}
+
 		/// <summary>
 		/// Adds a root and expands it, as a user does before working in its folders.
 		/// </summary>
@@ -386,6 +398,31 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 				return true;
 			});
 			chosen.PerformClick();
+		}
+
+		/// <summary>
+		/// Raises the tree's ItemDrag for the node with the left button and tells whether the
+		/// control starts a drag; Escape, posted to the tree as a key press, ends Mono's drag loop.
+		/// </summary>
+		private bool DragStarts(TreeNode node)
+		{
+			bool started = false, finished = false;
+			Assembly forms = typeof(Control).Assembly;
+			Type message = forms.GetType("System.Windows.Forms.Msg");
+			MethodInfo post = forms.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.NonPublic | BindingFlags.Static, null, new Type[] { typeof(IntPtr), message, typeof(IntPtr), typeof(IntPtr) }, null);
+			this.Repeat(() =>
+			{
+				// before ItemDrag returns, only a drag's own message loop runs this
+				if (!finished)
+					started = (bool)post.Invoke(null, new object[] { this.tree.Handle, Enum.ToObject(message, 0x100), (IntPtr)Keys.Escape, IntPtr.Zero });
+				return finished;
+			});
+			this.tree.SelectedNode = node;
+			this.Raise("OnItemDrag", new ItemDragEventArgs(MouseButtons.Left, node));
+			finished = true;
+			// the drag's last X messages are handled while the form still has its window
+			Application.DoEvents();
+			return started;
 		}
 
 		/// <summary>
