@@ -578,6 +578,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 																						 this.dropDropMenuCopy,
 																						 this.menuItem3,
 																						 this.dragDropMenuCancel});
+			this.dragDropMenu.Popup += new System.EventHandler(this.defaultMenu_Popup);
 			// 
 			// dropDropMenuMove
 			// 
@@ -614,6 +615,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 																					 this.menuRootNew,
 																					 this.menuItem2,
 																					 this.menuRootCancel});
+			this.rootMenu.Popup += new System.EventHandler(this.defaultMenu_Popup);
 			// 
 			// menuRootNew
 			// 

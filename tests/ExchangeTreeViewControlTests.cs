@@ -295,6 +295,18 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 			Assert.False(this.DragStarts(user));
 		}
 
+		[Fact]
+		public void ClosedMenusAreNotLeftOnTheControl()
+		{
+			TreeNode user = this.AddRoot("user/", "User");
+			user.Nodes[0].Expand();
+
+			this.Drag(user.Nodes[0].Nodes[0], user.Nodes[1], MouseButtons.Right).MenuItems[3].PerformClick();
+			Assert.Null(this.control.ContextMenu);
+			Assert.NotNull(this.RightClick(user));
+			Assert.Null(this.control.ContextMenu);
+		}
+
 		/// <summary>
 		/// Adds a root and expands it, as a user does before working in its folders.
 		/// </summary>
