@@ -838,9 +838,12 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		}
 		private void treeViewMain_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
 		{
-			// return if node not set yet
-			if ( this.treeViewMain.SelectedNode == null )
+			// return if node not set yet, or if the item dragged is not a node of the tree
+			if ( this.treeViewMain.SelectedNode == null || !e.Data.GetDataPresent ( typeof ( ExchTreeNode ) ) )
+			{
+				this.dragNodes.StartingDragNode = null;
 				return;
+			}
 
 			// create local vars
 			ExchTreeNode tempSelectedNode;
@@ -887,6 +890,9 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			this.inDragMode = false;
 
 			// validate and set starting and drop nodes
+			// DragEnter gave no starting node: the item was not dragged from this tree
+			if ( this.dragNodes.StartingDragNode == null )
+				return;
 
 			// ##can't move a node across servers
 			if ( this.dragNodes.StartingDragNode.RootUri != this.dragNodes.SelectedDragNode.RootUri )

@@ -204,6 +204,9 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 		[Fact]
 		public void LeftDragMovesAFolderWithinItsRootAndNotAcrossRoots()
 		{
+			// an item from outside dragged across the tree while no folder is selected is ignored
+			this.Raise("OnDragEnter", new DragEventArgs(new DataObject("mail.eml"), 0, 0, 0, DragDropEffects.All, DragDropEffects.None));
+			this.Raise("OnDragLeave", EventArgs.Empty);
 			TreeNode user = this.AddRoot("user/", "User");
 			this.AddRoot("other/", "Other");
 			user.Nodes[0].Expand();
@@ -217,6 +220,10 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 			this.Drag(this.tree.Nodes[1].Nodes[0], user.Nodes[0], MouseButtons.Left);
 			Assert.Equal((int)ControlEventArgs.UCEventType.DragDropNotAllowedAcrossServers, this.errors.Single().ErrorConstant);
 			Assert.True(Directory.Exists(Path.Combine(this.directory, "exchange/other/Notes")));
+
+			// a file from another program dropped on a folder moves no folder
+			this.Drag(user.Nodes[0], user.Nodes[1], MouseButtons.Left, "mail.eml");
+			Assert.True(Directory.Exists(Path.Combine(this.directory, "exchange/user/Inbox")));
 		}
 
 		[Fact]
@@ -440,14 +447,15 @@ namespace ExchangeSDK.Tools.ExchangeTreeView.Tests
 		/// <summary>
 		/// Drags one node onto another with the button, raising the tree's drag events in the order
 		/// a drag gives them, with the pointer left over the drop node. Returns the menu shown.
+		/// The item dragged is the node, or data from outside the tree.
 		/// </summary>
-		private ContextMenu Drag(TreeNode from, TreeNode to, MouseButtons button)
+		private ContextMenu Drag(TreeNode from, TreeNode to, MouseButtons button, object data = null)
 		{
 			this.tree.SelectedNode = from;
 			Point start = this.tree.PointToScreen(Middle(from));
 			Point end = this.tree.PointToScreen(Middle(to));
 			this.Raise("OnMouseDown", new MouseEventArgs(button, 1, Middle(from).X, Middle(from).Y, 0));
-			this.Raise("OnDragEnter", new DragEventArgs(null, 0, start.X, start.Y, DragDropEffects.All, DragDropEffects.None));
+			this.Raise("OnDragEnter", new DragEventArgs(new DataObject(data ?? from), 0, start.X, start.Y, DragDropEffects.All, DragDropEffects.None));
 			this.Raise("OnDragOver", new DragEventArgs(null, 0, end.X, end.Y, DragDropEffects.All, DragDropEffects.None));
 			Cursor.Position = end;
 			return this.MenuShownBy(() => this.Raise("OnDragLeave", EventArgs.Empty));
