@@ -212,6 +212,8 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 
                 treeImageFolderOpen = new System.Drawing.Icon(file3);
                 treeImageFolderClosed = new System.Drawing.Icon(file2);
+                file2.Close();
+                file3.Close();
                 // Index 0 is the closed-folder image used for nodes; index 1 is the open image
                 // used for the selected node.
                 imageList.Images.Clear();
@@ -305,7 +307,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		public bool AddRoot( string uri, string rootNodeName, string username, string password, string domain )
 		{
 			// check input strings for special characters
-			string patternString = @"^([1-zA-Z0-1@.\s]{1,255})$";
+			string patternString = @"^([a-zA-Z0-9@.\s]{1,255})$";
 			Regex nameRegex = new Regex(patternString);
 			if (!(nameRegex.IsMatch(username)) || !(nameRegex.IsMatch(domain)))
 			{
@@ -425,15 +427,15 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			{
 				// error handling
                 this.treeViewMain.Cursor = Cursors.Default;
-				// When the server returns 503, the message is shown or raised here, but dView
-				// stays null. The foreach below then throws, and the outer catch passes that on to
-				// the caller.
+				// When the server returns 503, the message is shown or raised here and no folders
+				// are added.
 				if ( "503" == this.webDavHelper.CoreResponse  )
 				{
 					if (this.ErrorsReturnedNotDisplayed)
 						FireErrorEvent ( Loc_exchangeNotAvailableNode, ApplicationName,(int) ControlEventArgs.UCEventType.ExchangeNotAvailable );
 					else
 						MessageBox.Show ( Loc_exchangeNotAvailableNode, ApplicationName);
+					return;
 				}
 				else
 					throw ex;
@@ -1093,7 +1095,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                 {
                     // The new folder goes directly under the selected node's URI, with the entered
                     // text added as is.
-                    string newFolderUri = workNodeUri + "/" + ((InputFormArgs)e).EnteredText;
+                    string newFolderUri = RemoveTrailingWacks ( workNodeUri ) + "/" + ((InputFormArgs)e).EnteredText;
                     // error handling for renaming and creating folders
                     try
                     {
@@ -1402,7 +1404,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 
 	
 				// create string for uri for toNode
-				string toUri = toNode.Uri + "/" + folderName;
+				string toUri = RemoveTrailingWacks ( toNode.Uri ) + "/" + folderName;
                                 
 				// creat try/catch block to catch web errors
 				try

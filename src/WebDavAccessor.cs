@@ -305,13 +305,12 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                         body = "";
                         break;
                     case "RENAME":
-                        // A rename is sent as a MOVE. This case adds the Overwrite header twice,
-                        // and its value becomes a combined header value.
+                        // A rename is sent as a MOVE, with one Overwrite header.
                         theHttpWebRequest.Method = "MOVE";
                         theHttpWebRequest.Headers.Add("Overwrite", "F");
                         theHttpWebRequest.Headers.Add("Destination", body);
                         theHttpWebRequest.Headers.Add("Allow-Rename", "t");
-                        theHttpWebRequest.Headers.Add("Overwrite", "f");
+                        theHttpWebRequest.Headers.Set("Overwrite", "f");
                         body = "";
                         break;
                     case "PROPFIND":
