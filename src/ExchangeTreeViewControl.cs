@@ -71,8 +71,8 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		private bool			isMouseButtonLeft = false;
 
 		private System.Windows.Forms.ContextMenu dragDropMenu;
-		private System.Windows.Forms.MenuItem dropDropMenuMove;
-		private System.Windows.Forms.MenuItem dropDropMenuCopy;
+		private System.Windows.Forms.MenuItem dragDropMenuMove;
+		private System.Windows.Forms.MenuItem dragDropMenuCopy;
 		private System.Windows.Forms.ImageList imageList;
 		private System.Windows.Forms.MenuItem menuItem3;
 		private System.Windows.Forms.ContextMenu rootMenu;
@@ -364,7 +364,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				this.webDavAccessor.SetCredentials (connectRow );
 
 				// execute test command for connection
-				this.webDavAccessor.Connecttest ( uri );
+				this.webDavAccessor.ConnectTest ( uri );
 
 				this.PopulateTreeView ( rootNode.Nodes, uri, uri );
 				// select root node to highlight it
@@ -451,14 +451,14 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				folderHasSubs = drv[WebDavHelper.FolderColumnNames.hasSubs.ToString()].ToString();
 
 				// create a new node
-				ExchTreeNode newNodes = new ExchTreeNode( folderName );
+				ExchTreeNode newNode = new ExchTreeNode( folderName );
 
 				// only root needs this value 
-				newNodes.RootUri = rootUri;
+				newNode.RootUri = rootUri;
 				// and every node this value
-				newNodes.Uri = folderUri;
+				newNode.Uri = folderUri;
 				// add node to teeview
-				tNodes.Add ( newNodes );
+				tNodes.Add ( newNode );
 				// if node has a child element then put in empty node to create parent node with '+' sign
 				if ( folderHasSubs == "1" )
 				{
@@ -466,7 +466,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 					// BeforeExpand clears it and loads the real folders. The GUID text keeps it
 					// from matching any real folder name.
 					ExchTreeNode	workNode = new ExchTreeNode (Guid.NewGuid().ToString() );
-					newNodes.Nodes.Add (workNode);
+					newNode.Nodes.Add (workNode);
 				}
 			}
 			}
@@ -506,8 +506,8 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			this.defaultMenuRename = new System.Windows.Forms.MenuItem();
 			this.defaultMenuDelete = new System.Windows.Forms.MenuItem();
 			this.dragDropMenu = new System.Windows.Forms.ContextMenu();
-			this.dropDropMenuMove = new System.Windows.Forms.MenuItem();
-			this.dropDropMenuCopy = new System.Windows.Forms.MenuItem();
+			this.dragDropMenuMove = new System.Windows.Forms.MenuItem();
+			this.dragDropMenuCopy = new System.Windows.Forms.MenuItem();
 			this.menuItem3 = new System.Windows.Forms.MenuItem();
 			this.dragDropMenuCancel = new System.Windows.Forms.MenuItem();
 			this.imageList = new System.Windows.Forms.ImageList(this.components);
@@ -529,7 +529,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			this.treeViewMain.Size = new System.Drawing.Size(308, 232);
 			this.treeViewMain.TabIndex = 8;
 			this.treeViewMain.MouseDown += new System.Windows.Forms.MouseEventHandler(this.treeViewMain_MouseDown);
-			this.treeViewMain.Click += new System.EventHandler(this.treeViewmain_Click);
+			this.treeViewMain.Click += new System.EventHandler(this.treeViewMain_Click);
 			this.treeViewMain.MouseUp += new System.Windows.Forms.MouseEventHandler(this.treeViewMain_MouseUp);
 			this.treeViewMain.DragOver += new System.Windows.Forms.DragEventHandler(this.treeViewMain_DragOver);
 			this.treeViewMain.BeforeExpand += new System.Windows.Forms.TreeViewCancelEventHandler(this.treeViewMain_BeforeExpand);
@@ -576,23 +576,23 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			// dragDropMenu
 			// 
 			this.dragDropMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																						 this.dropDropMenuMove,
-																						 this.dropDropMenuCopy,
+																						 this.dragDropMenuMove,
+																						 this.dragDropMenuCopy,
 																						 this.menuItem3,
 																						 this.dragDropMenuCancel});
 			this.dragDropMenu.Popup += new System.EventHandler(this.defaultMenu_Popup);
 			// 
-			// dropDropMenuMove
+			// dragDropMenuMove
 			// 
-			this.dropDropMenuMove.Index = 0;
-			this.dropDropMenuMove.Text = "Move";
-			this.dropDropMenuMove.Click += new System.EventHandler(this.dragDropMenu_Move);
+			this.dragDropMenuMove.Index = 0;
+			this.dragDropMenuMove.Text = "Move";
+			this.dragDropMenuMove.Click += new System.EventHandler(this.dragDropMenu_Move);
 			// 
-			// dropDropMenuCopy
+			// dragDropMenuCopy
 			// 
-			this.dropDropMenuCopy.Index = 1;
-			this.dropDropMenuCopy.Text = "Copy";
-			this.dropDropMenuCopy.Click += new System.EventHandler(this.dragDropMenu_Copy);
+			this.dragDropMenuCopy.Index = 1;
+			this.dragDropMenuCopy.Text = "Copy";
+			this.dragDropMenuCopy.Click += new System.EventHandler(this.dragDropMenu_Copy);
 			// 
 			// menuItem3
 			// 
@@ -716,7 +716,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 			this.clientMouseX = e.X;
 			this.clientMouseY = e.Y;
 		}
-		private void treeViewmain_Click(object sender, System.EventArgs e)
+		private void treeViewMain_Click(object sender, System.EventArgs e)
 		{
 			// exit if context menus are disabled
 			if (!ContextMenuEnabled)
@@ -996,8 +996,8 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				else
 				{
 					// show msg box and determine selection
-					this.dropDropMenuMove.Text = this.Loc_contextDragMenuMove;
-					this.dropDropMenuCopy.Text = this.Loc_contextDragMenuCopy;
+					this.dragDropMenuMove.Text = this.Loc_contextDragMenuMove;
+					this.dragDropMenuCopy.Text = this.Loc_contextDragMenuCopy;
 					this.dragDropMenuCancel.Text = this.Loc_contextDragMenuCancel;
 					this.ContextMenu = this.dragDropMenu;
 					this.ContextMenu.Show(this.treeViewMain,releasePoint) ;

@@ -415,7 +415,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		/// <summary>
 		/// Throws if the server cannot be reached or it rejects the credentials within 15 seconds.
 		/// </summary>
-		public void Connecttest(string uri)
+		public void ConnectTest(string uri)
 		{
 			HttpWebRequest theHttpWebRequest = null;
    			try
