@@ -333,8 +333,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				if ( this.connectDataClass.AddConnection( uri, rootNodeName, username, password, domain ) == false )
 				{
 					this.treeViewMain.Nodes.RemoveAt(rootNode.Index);
-					 // code is 2 for same name
-					if ( this.connectDataClass.ErrorCondition == 2 )
+					if ( this.connectDataClass.ErrorCondition == (int) ConnectDataClass.ConnectDataError.RowAlreadyExists )
 					{
 						if (this.ErrorsReturnedNotDisplayed)
 							FireErrorEvent ( Loc_rowAlreadyExists, ApplicationName,(int) ControlEventArgs.UCEventType.RootAlreadyExists);
@@ -342,8 +341,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 							MessageBox.Show( Loc_rowAlreadyExists, ApplicationName);
 						return false;
 					}
-					// code is 1 if row limit is exceeded
-					if ( this.connectDataClass.ErrorCondition == 1 )
+					if ( this.connectDataClass.ErrorCondition == (int) ConnectDataClass.ConnectDataError.RowLimitReached )
 					{
 						if (this.ErrorsReturnedNotDisplayed)
 							FireErrorEvent ( Loc_rowLimitOfTen, ApplicationName,(int) ControlEventArgs.UCEventType.RootLimit );
@@ -429,7 +427,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                 this.treeViewMain.Cursor = Cursors.Default;
 				// When the server returns 503, the message is shown or raised here and no folders
 				// are added.
-				if ( "503" == this.webDavHelper.CoreResponse  )
+				if ( WebDavAccessor.WEBDAV_ERROR_SERVICE_UNAVAILABLE == this.webDavHelper.CoreResponse  )
 				{
 					if (this.ErrorsReturnedNotDisplayed)
 						FireErrorEvent ( Loc_exchangeNotAvailableNode, ApplicationName,(int) ControlEventArgs.UCEventType.ExchangeNotAvailable );
@@ -460,7 +458,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				// add node to teeview
 				tNodes.Add ( newNode );
 				// if node has a child element then put in empty node to create parent node with '+' sign
-				if ( folderHasSubs == "1" )
+				if ( folderHasSubs == WebDavAccessor.WEBDAV_TRUE )
 				{
 					// Placeholder child so the node shows a '+' before its children are loaded;
 					// BeforeExpand clears it and loads the real folders. The GUID text keeps it
@@ -1108,12 +1106,12 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                         // 404 means the folder was not found; 405 or 403 is reported as "folder
                         // already exists". Any other failure is raised as a control-generated
                         // error.
-                        if ( "404" == this.webDavAccessor.CoreResponse  )
+                        if ( WebDavAccessor.WEBDAV_ERROR_NOT_FOUND == this.webDavAccessor.CoreResponse  )
                         {
 							// folder not found name
 							FireFolderNotFoundError ( Loc_folderNotFound, ApplicationName );
                         }
-                        else if ( ("405" == this.webDavAccessor.CoreResponse) || ("403" == this.webDavAccessor.CoreResponse) )
+                        else if ( (WebDavAccessor.WEBDAV_ERROR_METHOD_NOT_ALLOWED == this.webDavAccessor.CoreResponse) || (WebDavAccessor.WEBDAV_ERROR_FORBIDDEN == this.webDavAccessor.CoreResponse) )
                         {
 							if (this.ErrorsReturnedNotDisplayed)
 								FireErrorEvent ( Loc_folderAlreadyExists, ApplicationName,(int) ControlEventArgs.UCEventType.FolderAlreadyExists );
@@ -1166,12 +1164,12 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
                     {
                         // reset mouse cursor to default
                         this.treeViewMain.Cursor = Cursors.Default;
-                        if ( "404" == webDavAccessor.CoreResponse  )
+                        if ( WebDavAccessor.WEBDAV_ERROR_NOT_FOUND == webDavAccessor.CoreResponse  )
                         {
 							// folder not found name
 							FireFolderNotFoundError ( Loc_folderNotFound, ApplicationName );
                         }
-                        else if ( ("405" == this.webDavAccessor.CoreResponse) || ("403" == this.webDavAccessor.CoreResponse)  )
+                        else if ( (WebDavAccessor.WEBDAV_ERROR_METHOD_NOT_ALLOWED == this.webDavAccessor.CoreResponse) || (WebDavAccessor.WEBDAV_ERROR_FORBIDDEN == this.webDavAccessor.CoreResponse)  )
                         {
 							if (this.ErrorsReturnedNotDisplayed)
 								FireErrorEvent ( Loc_folderAlreadyExists, ApplicationName,(int) ControlEventArgs.UCEventType.FolderAlreadyExists );
@@ -1280,7 +1278,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 					}
 					catch ( Exception webEx )
 					{
-						if ( "404" == this.webDavAccessor.CoreResponse  )
+						if ( WebDavAccessor.WEBDAV_ERROR_NOT_FOUND == this.webDavAccessor.CoreResponse  )
 						{
 							// folder not found name
 							FireFolderNotFoundError ( Loc_folderNotFound, ApplicationName );
@@ -1288,7 +1286,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 
 							// Missing folder delete no longer returns error in override message
 							// instead the folder has a bad name and this error is thrown
-						else if ( "999" == this.webDavAccessor.CoreResponse  )
+						else if ( WebDavAccessor.WEBDAV_ERROR_FAILED_UNKNOWN == this.webDavAccessor.CoreResponse  )
 						{
 							FireControlGeneratedEvent (Loc_unableToDeleteFolder, MethodBase.GetCurrentMethod().ToString() );
 							return;
@@ -1416,11 +1414,11 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				{
 					// A 409 and a 401 get their own localized messages; any other failure is
 					// reported with its raw message. In every case the tree is left unchanged.
-					if ( "409" == this.webDavAccessor.CoreResponse )
+					if ( WebDavAccessor.WEBDAV_ERROR_CONFLICT == this.webDavAccessor.CoreResponse )
 					{
 						FireControlGeneratedEvent ( Loc_unableToCopyFolder, MethodBase.GetCurrentMethod().ToString() );
 					}
-					else if ( "401" == this.webDavAccessor.CoreResponse )
+					else if ( WebDavAccessor.WEBDAV_ERROR_UNAUTHORIZED == this.webDavAccessor.CoreResponse )
 					{
 						FireControlGeneratedEvent ( Loc_authorizationFailure, MethodBase.GetCurrentMethod().ToString() );
 					}
@@ -1471,11 +1469,11 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				}
 				catch ( Exception webEx )
 				{
-					if ( "409" == this.webDavAccessor.CoreResponse )
+					if ( WebDavAccessor.WEBDAV_ERROR_CONFLICT == this.webDavAccessor.CoreResponse )
 					{
 						FireControlGeneratedEvent ( Loc_unableToMoveFolder, MethodBase.GetCurrentMethod().ToString() );
 					}
-					else if ( "401" == this.webDavAccessor.CoreResponse )
+					else if ( WebDavAccessor.WEBDAV_ERROR_UNAUTHORIZED == this.webDavAccessor.CoreResponse )
 					{
 						FireControlGeneratedEvent ( Loc_authorizationFailure, MethodBase.GetCurrentMethod().ToString() );
 					}

@@ -424,8 +424,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 
                 if (this.m_username == null || this.m_password == null || this.m_domain == null)
                 {
-                    // This matches WEBDAVACCESSOR_ERROR_MISSING_CREDENTIALS.
-                    CoreResponse = "999";
+                    CoreResponse = WEBDAVACCESSOR_ERROR_MISSING_CREDENTIALS;
                     return;
                 }
                 theCredentials.Add(new System.Uri(uri),
