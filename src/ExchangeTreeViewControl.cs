@@ -659,7 +659,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				if ( locatedNode == null )
 					return;
 				// select the node under the mouse if it changed
-				else if ( !locatedNode.Equals ( (ExchTreeNode) this.dragNodes.SelectedDragNode ) )
+				else if ( !locatedNode.Equals ( this.dragNodes.SelectedDragNode ) )
 				{
 					// select the node
 					this.treeViewMain.SelectedNode = locatedNode;
@@ -682,7 +682,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 		private void treeViewMain_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			// return if not selected node yet
-			if ( (ExchTreeNode) this.treeViewMain.SelectedNode == null )
+			if ( this.treeViewMain.SelectedNode == null )
 				return;
 
 			// see if this node is selected
@@ -721,7 +721,6 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				return;
 
 			// on single click
-			TreeNode selectedNode = treeViewMain.SelectedNode;
             bool returnValue = IsSameNode ( this.clientMouseX, this.clientMouseY, (ExchTreeNode) this.treeViewMain.SelectedNode, MOUSE_NOT_IN_DRAG );
 
 			// The context menu appears only for a non-left click on the selected node, and only
@@ -811,8 +810,6 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				// highlight current node
 				this.treeViewMain.SelectedNode = e.Node;
 				this.treeViewMain.Refresh();
-
-				string workNodeText = (string) e.Node.Text.ToString ();
 
 				// display wait cursor 
 				this.treeViewMain.Cursor = Cursors.WaitCursor;
@@ -1548,7 +1545,7 @@ namespace ExchangeSDK.Tools.ExchangeTreeView
 				// The source node is compared with each ancestor of the destination. The
 				// destination itself is not compared, so a drop onto the source node is not caught
 				// here.
-				if ( sourceNode.Equals ( (ExchTreeNode)workNode.Parent ) )
+				if ( sourceNode.Equals ( workNode.Parent ) )
 					return true; 
 
 				workNode = (ExchTreeNode) workNode.Parent;
